@@ -19,4 +19,16 @@ namespace Syncfusion.Windows.Tools.Controls
     {
         public Button BackStageButton { get; } = new Button();
     }
+
+    public class RibbonTab : TabItem
+    {
+    }
+
+    public class RibbonBar : ToolBar
+    {
+    }
+
+    public class RibbonButton : Button
+    {
+    }
 }

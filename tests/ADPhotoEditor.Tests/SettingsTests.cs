@@ -10,11 +10,11 @@ using Xunit;
 namespace ADPhotoEditor.Tests
 {
     /// <summary>
-    /// Settings kept in the registry, and the encryption behind them. Each test removes the key.
+    /// Starts and ends each test with no settings key in the registry.
     /// </summary>
-    public class SettingsTests : IDisposable
+    public abstract class RegistryTest : IDisposable
     {
-        public SettingsTests()
+        protected RegistryTest()
         {
             Dispose();
         }
@@ -23,6 +23,13 @@ namespace ADPhotoEditor.Tests
         {
             Registry.CurrentUser.DeleteSubKeyTree(Options.REG_PATH, false);
         }
+    }
+
+    /// <summary>
+    /// Settings kept in the registry, and the encryption behind them.
+    /// </summary>
+    public class SettingsTests : RegistryTest
+    {
 
         private static object StoredValue(string name)
         {

@@ -1,0 +1,73 @@
+using ADPhotoEditor.Utils;
+using ADPhotoEditor.ViewModel;
+using System.Linq;
+using Xunit;
+
+namespace ADPhotoEditor.Tests
+{
+    /// <summary>
+    /// What the main window's search rests on, without a window and without a domain.
+    /// </summary>
+    public class MainViewModelTests : RegistryTest
+    {
+        [Fact]
+        public void SearchAttributesAreTheBuiltInOnesThenTheCustomOnes()
+        {
+            Options.CustomADAttributes = "department,title";
+
+            var main = new MainViewModel();
+
+            Assert.Equal(new[] { "cn", "sAMAccountName", "anr", "mail", "employeeID", "department", "title" },
+                         main.SearchAttributes.Select(a => a.AttributeName));
+            Assert.Same(main.SearchAttributes[0], main.SelectedSearchAttribute);
+        }
+
+        [Fact]
+        public void FilterJoinsAccountTypeValueAndPhotoOption()
+        {
+            var main = new MainViewModel();
+            main.SelectedSearchAttribute = main.SearchAttributes[1];
+            main.SelectedPhotoAttribute = PhotoADAttribute.jpegPhoto;
+
+            Assert.Equal("(&(&(objectCategory=person)(objectClass=user))(sAMAccountName=jo*)(jpegPhoto=*))",
+                         main.BuildFilter("jo*", PhotoOptions.WithPhoto));
+
+            main.SelectedAccountType = AccountType.Contacts;
+            main.SelectedPhotoAttribute = PhotoADAttribute.thumbnailPhoto;
+
+            Assert.Equal("(&(objectClass=contact)(!(thumbnailPhoto=*)))", main.BuildFilter("", PhotoOptions.WithoutPhoto));
+            Assert.Equal("(&(objectClass=contact))", main.BuildFilter(null, PhotoOptions.All));
+        }
+
+        [Fact]
+        public void ConnectionComesFromTheSavedSettings()
+        {
+            Options.UseCurrentDomain = false;
+            Options.CustomDomain = "corp.example";
+            Options.UseCurrentUser = false;
+            Options.UseCredentialManager = false;
+            Options.AlternativeUsername = "admin";
+            Options.AlternativePassword = "Secret1!";
+
+            var connection = new MainViewModel().GetConnection();
+
+            Assert.False(connection.UseCurrentDomain);
+            Assert.Equal("corp.example", connection.DomainName);
+            Assert.False(connection.UserCurrentCredentials);
+            Assert.Equal("admin", connection.Username);
+            Assert.Equal("Secret1!", connection.Password);
+        }
+
+        [Fact]
+        public void CurrentUserConnectionCarriesNoStoredCredentials()
+        {
+            Options.AlternativeUsername = "admin";
+            Options.UseCredentialManager = false;
+
+            var connection = new MainViewModel().GetConnection();
+
+            Assert.True(connection.UserCurrentCredentials);
+            Assert.Equal(string.Empty, connection.Username);
+        }
+    }
+}
