@@ -9,6 +9,8 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.DirectoryServices;
 using System.DirectoryServices.ActiveDirectory;
+using System.IO;
+using System.Linq;
 using System.Net;
 using System.Reflection;
 using System.Windows;
@@ -17,8 +19,8 @@ using System.Windows.Input;
 namespace ADPhotoEditor.ViewModel
 {
     /// <summary>
-    /// The main window's view model: the licence, the ribbon's dialogs and the search of users and
-    /// contacts.
+    /// The main window's view model: the licence, the ribbon's dialogs, the search of users and
+    /// contacts, and the import and export of their photos.
     /// </summary>
     public class MainViewModel : ViewModelBase
     {
@@ -42,6 +44,10 @@ namespace ADPhotoEditor.ViewModel
         public ICommand SelectContainersCommand { get; set; }
         public ICommand ActivateCommand { get; set; }
         public ICommand CheckForUpdatesCommand { get; set; }
+        public ICommand ImportCommand { get; set; }
+        public ICommand ExportCommand { get; set; }
+
+        private static readonly string[] PhotoExtensions = { ".jpg", ".jpeg", ".png" };
 
         /// <summary>
         /// The containers chosen in SelectContainerDialog; none means the whole domain.
@@ -165,6 +171,8 @@ namespace ADPhotoEditor.ViewModel
             this.SelectContainersCommand = new RelayCommand(SelectContainers);
             this.ActivateCommand = new RelayCommand(ActivateProVersion);
             this.CheckForUpdatesCommand = new RelayCommand(CheckForUpdates);
+            this.ImportCommand = new RelayCommand(ImportPhotos);
+            this.ExportCommand = new RelayCommand(ExportPhotos);
 
             LoadSearchAttributes();
         }
@@ -322,6 +330,134 @@ namespace ADPhotoEditor.ViewModel
             catch (Exception ex)
             {
                 ex.Log("Cannot search the directory").DisplaySorry();
+            }
+        }
+
+        /// <summary>
+        /// The account of the chosen account type whose chosen search attribute equals linkName,
+        /// in the search's scope.
+        /// </summary>
+        private SearchResult FindAccount(List<DirectoryEntry> roots, string linkName)
+        {
+            foreach (var root in roots)
+            {
+                using (var searcher = CreateSearcher(root, BuildFilter(linkName, PhotoOptions.All)))
+                {
+                    var result = searcher.FindOne();
+                    if (result != null)
+                    {
+                        return result;
+                    }
+                }
+            }
+            return null;
+        }
+
+        private static string PickFolder()
+        {
+            using (var dialog = new System.Windows.Forms.FolderBrowserDialog())
+            {
+                return dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK ? dialog.SelectedPath : null;
+            }
+        }
+
+        /// <summary>
+        /// One item for each photo file in the folder, linked by its name without extension.
+        /// </summary>
+        public static List<AccountImageLinkItem> GetImportList(string folder)
+        {
+            return Directory.GetFiles(folder)
+                .Where(file => PhotoExtensions.Contains(Path.GetExtension(file).ToLowerInvariant()))
+                .Select(file => new AccountImageLinkItem { FileName = Path.GetFileName(file), FullFileName = file, LinkName = Path.GetFileNameWithoutExtension(file) })
+                .ToList();
+        }
+
+        private void ImportPhotos()
+        {
+            try
+            {
+                string folder = PickFolder();
+                if (folder == null)
+                {
+                    return;
+                }
+                var importWindow = new ImportConfirmationWindow { Owner = Application.Current.MainWindow, ImportList = GetImportList(folder) };
+                if (importWindow.ShowDialog() != true)
+                {
+                    return;
+                }
+
+                int imported = 0;
+                int skipped = 0;
+                int sizeLimit = Options.PhotoSizeLimit;
+                var roots = GetSearchRoots(GetConnection());
+                try
+                {
+                    foreach (var item in importWindow.ImportList)
+                    {
+                        SearchResult account = null;
+                        if (new FileInfo(item.FullFileName).Length > sizeLimit * 1024L)
+                        {
+                            Logger.WriteInfoLog($"Skipped {item.FileName}: larger than {sizeLimit} KB.");
+                        }
+                        else if ((account = FindAccount(roots, item.LinkName)) == null)
+                        {
+                            Logger.WriteInfoLog($"Skipped {item.FileName}: no account has {SelectedSearchAttribute.AttributeName} {item.LinkName}.");
+                        }
+
+                        if (account == null)
+                        {
+                            skipped++;
+                            continue;
+                        }
+                        using (var entry = account.GetDirectoryEntry())
+                        {
+                            entry.Properties[SelectedPhotoAttribute.ToString()].Value = File.ReadAllBytes(item.FullFileName);
+                            entry.CommitChanges();
+                        }
+                        imported++;
+                    }
+                }
+                finally
+                {
+                    roots.ForEach(root => root.Dispose());
+                }
+
+                MessageBox.Show($"{imported} photos imported, {skipped} skipped.");
+                Search();
+            }
+            catch (Exception ex)
+            {
+                ex.Log("Cannot import the photos").DisplaySorry();
+            }
+        }
+
+        /// <summary>
+        /// Writes the photo of each account in the list that has one to the folder as Name.jpg.
+        /// </summary>
+        public int ExportPhotosTo(string folder)
+        {
+            var accounts = Accounts.Where(account => account.HasPhoto).ToList();
+            foreach (var account in accounts)
+            {
+                File.WriteAllBytes(Path.Combine(folder, account.Name + ".jpg"), account.ImageBytes);
+            }
+            return accounts.Count;
+        }
+
+        private void ExportPhotos()
+        {
+            try
+            {
+                string folder = PickFolder();
+                if (folder != null)
+                {
+                    MessageBox.Show($"{ExportPhotosTo(folder)} photos exported.");
+                }
+            }
+            catch (Exception ex)
+            {
+                ex.Log("Cannot export the photos").DisplaySorry();
             }
         }
 

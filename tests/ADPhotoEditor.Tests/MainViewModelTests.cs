@@ -1,5 +1,8 @@
+using ADPhotoEditor.Model;
 using ADPhotoEditor.Utils;
 using ADPhotoEditor.ViewModel;
+using System;
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -68,6 +71,49 @@ namespace ADPhotoEditor.Tests
 
             Assert.True(connection.UserCurrentCredentials);
             Assert.Equal(string.Empty, connection.Username);
+        }
+    
+        [Fact]
+        public void ImportListHoldsThePhotoFilesLinkedByName()
+        {
+            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+            try
+            {
+                foreach (var name in new[] { "jdoe.jpg", "asmith.JPEG", "bjones.png", "notes.txt" })
+                {
+                    File.WriteAllText(Path.Combine(folder, name), "x");
+                }
+
+                var items = MainViewModel.GetImportList(folder).OrderBy(i => i.LinkName).ToList();
+
+                Assert.Equal(new[] { "asmith", "bjones", "jdoe" }, items.Select(i => i.LinkName));
+                Assert.Equal("asmith.JPEG", items[0].FileName);
+                Assert.Equal(Path.Combine(folder, "asmith.JPEG"), items[0].FullFileName);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void ExportWritesThePhotosOfTheAccountsThatHaveOne()
+        {
+            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+            try
+            {
+                var main = new MainViewModel();
+                main.Accounts.Add(new Account { Name = "John Doe", ImageBytes = new byte[] { 1, 2, 3 }, ImageSize = 0.003 });
+                main.Accounts.Add(new Account { Name = "No Photo" });
+
+                Assert.Equal(1, main.ExportPhotosTo(folder));
+                Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Path.Combine(folder, "John Doe.jpg")));
+                Assert.Single(Directory.GetFiles(folder));
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
         }
     }
 }
