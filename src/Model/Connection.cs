@@ -104,7 +104,7 @@ namespace ADPhotoEditor.Model
         /// </summary>
         public const string PasswordPropertyName = "Password";
         /// <summary>
-        /// Holds the StringCipher-encrypted form, not the plain password.
+        /// Holds the Crypto-encrypted form (DPAPI, current user), not the plain password.
         /// </summary>
         private string _password = string.Empty;
 
@@ -116,13 +116,13 @@ namespace ADPhotoEditor.Model
             get
             {
                 // Decrypts on every read, so the plain text is never kept in the field.
-                return StringCipher.Decrypt(_password, "SyveRio");
+                return Crypto.Decrypt(_password);
             }
 
             set
             {
                 // Encrypted before it is stored; notification compares the encrypted strings.
-                Set(PasswordPropertyName, ref _password, StringCipher.Encrypt(value, "SyveRio"));
+                Set(PasswordPropertyName, ref _password, Crypto.Encrypt(value));
             }
         }
 

@@ -37,7 +37,7 @@ namespace ADPhotoEditor.Utils
         }
 
         /// <summary>
-        /// Kept in the registry as StringCipher.Encrypt output under the value named by PASSWORD;
+        /// Kept in the registry as Crypto.Encrypt output (DPAPI) under the value named by PASSWORD;
         /// an empty stored value is returned as is, without decrypting.
         /// </summary>
         public static string AlternativePassword
@@ -47,11 +47,11 @@ namespace ADPhotoEditor.Utils
                 string password = ReadValue(PASSWORD);
                 if (!string.IsNullOrEmpty(password))
                 {
-                    password = StringCipher.Decrypt(password, "SyveRio");
+                    password = Crypto.Decrypt(password);
                 }
                 return password;
             }
-            set { WriteValue(PASSWORD, StringCipher.Encrypt(value, "SyveRio")); }
+            set { WriteValue(PASSWORD, Crypto.Encrypt(value)); }
         }
 
         public static bool UseCredentialManager

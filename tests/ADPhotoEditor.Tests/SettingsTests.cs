@@ -91,12 +91,13 @@ namespace ADPhotoEditor.Tests
         }
 
         [Fact]
-        public void AlternativePasswordIsStoredEncrypted()
+        public void AlternativePasswordIsStoredProtectedForTheUser()
         {
             Options.AlternativePassword = "Secret1!";
 
             Assert.Equal("Secret1!", Options.AlternativePassword);
-            Assert.Equal("Secret1!", StringCipher.Decrypt((string)StoredValue("Pwd"), "SyveRio"));
+            Assert.DoesNotContain("Secret", (string)StoredValue("Pwd"));
+            Assert.Equal("Secret1!", Crypto.Decrypt((string)StoredValue("Pwd")));
         }
 
         [Fact]
