@@ -74,7 +74,11 @@ namespace ADPhotoEditor.View
 
             if (e.Error != null)
             {
-                throw e.Error;
+                // Reported, and the install can be tried again.
+                e.Error.Log("Cannot download the new version").DisplaySorry();
+                this.IsInstalling = false;
+                this.progressBar.Visibility = Visibility.Collapsed;
+                return;
             }
             else if (e.Cancelled)
             {
