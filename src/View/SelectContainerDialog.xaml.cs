@@ -48,9 +48,11 @@ namespace ADPhotoEditor.View
             {
                 domain = Domain.GetDomain(this.connection.GetContext());
             }
-            this.domainControllerName = domain.FindDomainController().Name;
+            using (domain)
+            using (var domainController = domain.FindDomainController())
             using (var entry = domain.GetDirectoryEntry())
             {
+                this.domainControllerName = domainController.Name;
                 LocationItems.Add(CreateLocationItem(domain.Name, Convert.ToString(entry.Properties["distinguishedName"].Value), true));
             }
         }

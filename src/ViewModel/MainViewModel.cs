@@ -268,7 +268,11 @@ namespace ADPhotoEditor.ViewModel
                 }
                 else
                 {
-                    string domainControllerName = domain.FindDomainController().Name;
+                    string domainControllerName;
+                    using (var domainController = domain.FindDomainController())
+                    {
+                        domainControllerName = domainController.Name;
+                    }
                     foreach (var location in searchLocations)
                     {
                         roots.Add(new DirectoryEntry($"LDAP://{domainControllerName}/{location.DistinguishedName}") { AuthenticationType = AuthenticationTypes.Secure });
