@@ -56,15 +56,15 @@ namespace ADPhotoEditor.Model
         }
 
         /// <summary>
-        /// The <see cref="UserCurrentCredentials" /> property's name.
+        /// The <see cref="UseCurrentCredentials" /> property's name.
         /// </summary>
-        public const string UserCurrentCredentialsPropertyName = "UserCurrentCredentials";
+        public const string UseCurrentCredentialsPropertyName = "UseCurrentCredentials";
         private bool _useCurrentCredentials = true;
 
         /// <summary>
-        /// Sets and gets the UserCurrentCredentials property.
+        /// Sets and gets the UseCurrentCredentials property.
         /// </summary>
-        public bool UserCurrentCredentials
+        public bool UseCurrentCredentials
         {
             get
             {
@@ -73,7 +73,7 @@ namespace ADPhotoEditor.Model
 
             set
             {
-                Set(UserCurrentCredentialsPropertyName, ref _useCurrentCredentials, value);
+                Set(UseCurrentCredentialsPropertyName, ref _useCurrentCredentials, value);
             }
         }
 
@@ -127,11 +127,11 @@ namespace ADPhotoEditor.Model
         }
 
         // initialize with local values
-        public Connection(bool use_current_domain, string domain_name, bool user_current_credentials, string username, string password)
+        public Connection(bool use_current_domain, string domain_name, bool use_current_credentials, string username, string password)
         {
             UseCurrentDomain = use_current_domain;
             DomainName = domain_name;
-            UserCurrentCredentials = user_current_credentials;
+            UseCurrentCredentials = use_current_credentials;
             Username = username;
             Password = password;
         }
@@ -143,7 +143,7 @@ namespace ADPhotoEditor.Model
         public DirectoryContext GetContext()
         {
             IPAddress ip;
-            if (!UserCurrentCredentials && !UseCurrentDomain)
+            if (!UseCurrentCredentials && !UseCurrentDomain)
             {
                 // alternative credentials
                 if (IPAddress.TryParse(DomainName, out ip))
@@ -151,7 +151,7 @@ namespace ADPhotoEditor.Model
                 else
                     return new DirectoryContext(DirectoryContextType.Domain, DomainName, Username, Password);
             }
-            else if (!UseCurrentDomain && UserCurrentCredentials)
+            else if (!UseCurrentDomain && UseCurrentCredentials)
             {
                 // current credentials, but different domain
                 if (IPAddress.TryParse(DomainName, out ip))
@@ -159,7 +159,7 @@ namespace ADPhotoEditor.Model
                 else
                     return new DirectoryContext(DirectoryContextType.Domain, DomainName);
             }
-            else if (UseCurrentDomain && !UserCurrentCredentials)
+            else if (UseCurrentDomain && !UseCurrentCredentials)
             {
                 // different credentials
                 return new DirectoryContext(DirectoryContextType.Domain, Username, Password);
@@ -177,17 +177,17 @@ namespace ADPhotoEditor.Model
         /// </summary>
         public DirectoryContext GetForestContext(string forestName)
         {
-            if (!UserCurrentCredentials && !UseCurrentDomain)
+            if (!UseCurrentCredentials && !UseCurrentDomain)
             {
                 // alternative credentials
                 return new DirectoryContext(DirectoryContextType.Forest, forestName, Username, Password);
             }
-            else if (!UseCurrentDomain && UserCurrentCredentials)
+            else if (!UseCurrentDomain && UseCurrentCredentials)
             {
                 // current credentials, but different domain
                 return new DirectoryContext(DirectoryContextType.Forest, forestName);
             }
-            else if (UseCurrentDomain && !UserCurrentCredentials)
+            else if (UseCurrentDomain && !UseCurrentCredentials)
             {
                 // different credentials
                 return new DirectoryContext(DirectoryContextType.Forest, Username, Password);

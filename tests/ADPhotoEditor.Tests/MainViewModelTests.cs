@@ -56,7 +56,7 @@ namespace ADPhotoEditor.Tests
 
             Assert.False(connection.UseCurrentDomain);
             Assert.Equal("corp.example", connection.DomainName);
-            Assert.False(connection.UserCurrentCredentials);
+            Assert.False(connection.UseCurrentCredentials);
             Assert.Equal("admin", connection.Username);
             Assert.Equal("Secret1!", connection.Password);
         }
@@ -69,7 +69,7 @@ namespace ADPhotoEditor.Tests
 
             var connection = new MainViewModel().GetConnection();
 
-            Assert.True(connection.UserCurrentCredentials);
+            Assert.True(connection.UseCurrentCredentials);
             Assert.Equal(string.Empty, connection.Username);
         }
     
