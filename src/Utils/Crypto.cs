@@ -22,9 +22,7 @@ namespace ADPhotoEditor.Utils
                 return clearText;
 
             byte[] protectedData = ProtectedData.Protect(Encoding.UTF8.GetBytes(clearText), null, DataProtectionScope.CurrentUser);
-            string res = Convert.ToBase64String(protectedData);
-
-            return res;
+            return Convert.ToBase64String(protectedData);
         }
 
         /// <summary>

@@ -20,9 +20,8 @@ namespace ADPhotoEditor.Utils
         public override object ProvideValue(IServiceProvider serviceProvider)
         {
             // _enumType must be an enum type, or Enum.GetValues throws ArgumentException.
-            var returnValue = (from object enumValue in Enum.GetValues(_enumType)
-                               select new EnumMember { Value = enumValue, Description = ((Enum)enumValue).GetDescription() }).ToArray();
-            return returnValue;
+            return (from object enumValue in Enum.GetValues(_enumType)
+                    select new EnumMember { Value = enumValue, Description = ((Enum)enumValue).GetDescription() }).ToArray();
         }
 
         public class EnumMember

@@ -49,8 +49,7 @@ namespace ADPhotoEditor.View
         {
             this.IsInstalling = true;
             this.progressBar.Visibility = Visibility.Visible;
-            string targetFile = string.Empty;
-            targetFile = $"ADPhotoEditor_{VersionText}.exe";
+            string targetFile = $"ADPhotoEditor_{VersionText}.exe";
 
             Uri uri = new Uri("https://www.updates.example/download/" + Uri.EscapeDataString(targetFile));
             string path = Path.Combine(Path.GetTempPath(), Path.GetFileName(targetFile));
